@@ -466,8 +466,8 @@ namespace ralletia
             IWorkbook workbook = new XSSFWorkbook();
             ISheet sheet = workbook.CreateSheet("功率记录");
             ICellStyle cellStyle = workbook.CreateCellStyle();
-            cellStyle.VerticalAlignment = VerticalAlignment.CENTER;
-            cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.LEFT;
+            cellStyle.VerticalAlignment = VerticalAlignment.Center;
+            cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Left;
             IFont font = workbook.CreateFont();
             font.FontHeightInPoints = 12.0;
             font.FontName = "Times New Roman";
@@ -549,12 +549,12 @@ namespace ralletia
                 IClientAnchor anchor = drawing.CreateAnchor(0, 0, 0, 0, 3, 3, 50, 30);
                 XSSFChart chart = drawing.CreateChart(anchor) as XSSFChart;
                 IChartLegend orCreateLegend = chart.GetOrCreateLegend();
-                orCreateLegend.Position = LegendPosition.TOP;
+                orCreateLegend.Position = LegendPosition.Top;
                 ILineChartData<double, double> data = chart.ChartDataFactory.CreateLineChartData<double, double>();
-                IChartAxis axis = chart.ChartAxisFactory.CreateCategoryAxis(AxisPosition.BOTTOM);
+                IChartAxis axis = chart.ChartAxisFactory.CreateCategoryAxis(AxisPosition.Bottom);
                 axis.IsVisible = true;
-                IValueAxis axis2 = chart.ChartAxisFactory.CreateValueAxis(AxisPosition.LEFT);
-                axis2.Crosses = AxisCrosses.AUTO_ZERO;
+                IValueAxis axis2 = chart.ChartAxisFactory.CreateValueAxis(AxisPosition.Left);
+                axis2.Crosses = AxisCrosses.AutoZero;
                 axis2.IsVisible = true;
                 axis2.Minimum = (double)ChartMin[15];
                 axis2.Maximum = (double)ChartMax[15];

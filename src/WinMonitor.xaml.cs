@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows;
 
 using LiveCharts;
-using LiveCharts.Defaults;
 using LiveCharts.Wpf;
 
 namespace ralletia

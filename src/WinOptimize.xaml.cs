@@ -759,8 +759,8 @@ namespace ralletia
             IWorkbook workbook = new XSSFWorkbook();
             ISheet sheet = workbook.CreateSheet("优化记录");
             ICellStyle cellStyle = workbook.CreateCellStyle();
-            cellStyle.VerticalAlignment = VerticalAlignment.Center;
-            cellStyle.Alignment = HorizontalAlignment.Left;
+            cellStyle.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
+            cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Left;
             IFont font = workbook.CreateFont();
             font.FontHeightInPoints = 12;
             font.FontName = "Times New Roman";
@@ -1011,7 +1011,7 @@ namespace ralletia
         private static void CreateChart(IDrawing drawing, ISheet sheet, IClientAnchor anchor, string serie1)
         {
             XSSFChart chart = (XSSFChart)drawing.CreateChart(anchor);
-            IChartLegend legend = chart.GetOrCreateLegend();
+            NPOI.SS.UserModel.Charts.IChartLegend legend = chart.GetOrCreateLegend();
             legend.Position = NPOI.SS.UserModel.Charts.LegendPosition.Top;
             var lineChartData = chart.ChartDataFactory.CreateLineChartData<double, double>();
 
