@@ -77,7 +77,7 @@ namespace ralletia.pages
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
-            InputRangeRuleF wellled = new InputRangeRuleF { Min = ListMin[0], Max = ListMax[10] };
+            InputRangeRuleF wellled = new InputRangeRuleF { Min = ListMin[10], Max = ListMax[10] };
             bindingLUM.ValidationRules.Add(wellled);
             this.txtLumRW.SetBinding(TextBox.TextProperty, bindingLUM);
 
