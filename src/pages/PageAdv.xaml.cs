@@ -877,7 +877,7 @@ namespace ralletia.pages
 
         private void btnTstartup_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow.ls.SetTstrarupW = true;
+            MainWindow.ls.SetTstartupW = true;
         }
 
         private void btnHumiditySetW_Click(object sender, RoutedEventArgs e)
