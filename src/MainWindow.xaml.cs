@@ -2,6 +2,7 @@ namespace ralletia
 {
     using System;
     using System.ComponentModel;
+    using System.IO;
     using System.IO.Ports;
     using System.Threading;
     using System.Windows;
@@ -327,6 +328,65 @@ namespace ralletia
             Clear(ref ls.VerifyCodeStateClearTimer1, ls.VerifyCodeClearTimer1, 120, 1, "Timer1");
             Clear(ref ls.VerifyCodeStateClearTimer2, ls.VerifyCodeClearTimer2, 124, 2, "Timer2");
             Clear(ref ls.VerifyCodeStateClearTamper, ls.VerifyCodeClearTamper, 128, 3, "Tamper");
+
+            if (ls.SetBurnning && Burn())
+                ls.SetBurnning = false;
+            if (ls.SetBurnStart)
+            {
+                ushort[] start = { 1 };
+                if (WriteRegs(318, ref start))
+                {
+                    ls.SetBurnStart = false;
+                    ls.BurnningMsg.Add(new AlarmMessage() { Message = "启动程序", Appeared = DateTime.Now });
+                }
+            }
+        }
+
+        /// <summary>Packs bytes two to a word, the first in the high byte.</summary>
+        private static ushort[] ToWords(byte[] bytes, int offset, int count, int words)
+        {
+            ushort[] vals = new ushort[words];
+            for (int i = 0; i < count && offset + i < bytes.Length && i < 2 * words; i++)
+                vals[i / 2] |= (ushort)(i % 2 == 0 ? bytes[offset + i] << 8 : bytes[offset + i]);
+            return vals;
+        }
+
+        /// <summary>
+        /// Sends the program type (300), the file name (301..316) and the .bin file in 128-byte
+        /// blocks: block number to 317, block to 320..383. False when a write failed.
+        /// </summary>
+        private static bool Burn()
+        {
+            byte[] file;
+            try
+            {
+                file = File.ReadAllBytes(ls.path);
+            }
+            catch (Exception ex)
+            {
+                ls.SetBurnning = false;
+                ls.BurnningMsg.Add(new AlarmMessage() { Message = ex.Message, Appeared = DateTime.Now });
+                return false;
+            }
+            ushort[] type = { ls.UpgType };
+            byte[] name = ls.FileNameToByte ?? new byte[0];
+            ushort[] nameWords = ToWords(name, 0, name.Length, 16);
+            if (!WriteRegs(300, ref type) || !WriteRegs(301, ref nameWords))
+                return false;
+            int blocks = (file.Length + 127) / 128;
+            for (int b = 0; b < blocks; b++)
+            {
+                ushort[] number = { (ushort)b };
+                ushort[] block = ToWords(file, b * 128, 128, 64);
+                if (!WriteRegs(317, ref number) || !WriteRegs(320, ref block))
+                {
+                    ls.BurnningMsg.Add(new AlarmMessage() { Message = "烧录失败: " + ls.ErrMsg, Appeared = DateTime.Now });
+                    return false;
+                }
+                ls.BurnStep = 100 * (b + 1) / blocks;
+                ls.BurnningMsg.Add(new AlarmMessage() { Message = "烧录 " + (b + 1) + "/" + blocks, Appeared = DateTime.Now });
+            }
+            return true;
         }
 
         /// <summary>Reads registers 0..57 and the power at 64 into the readings.</summary>

@@ -29,7 +29,12 @@ namespace ralletia
 
         private void MinWin_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            this.WindowState = WindowState.Minimized;
+        }
 
+        private void Logout_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            this.Close();
         }
     }
 }

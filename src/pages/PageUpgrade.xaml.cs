@@ -20,6 +20,7 @@ namespace ralletia.pages
         private void btnChProg_Click(object sender, RoutedEventArgs e)
         {
             MainWindow.ls.UpgTypeR = cmbUpgType.Text;
+            MainWindow.ls.UpgType = (ushort)(cmbUpgType.SelectedIndex + 1);
             MainWindow.ls.BurnningMsg.Add(new AlarmMessage() { Message = "烧录程序为: " + MainWindow.ls.UpgTypeR, Appeared = DateTime.Now });
         }
 
@@ -39,6 +40,7 @@ namespace ralletia.pages
                 MainWindow.ls.Filename = strArrary[strArrary.Length - 1].Replace(".bin","");
                 // Non-ASCII characters in the file name each become '?' in these bytes.
                 MainWindow.ls.FileNameToByte = Encoding.ASCII.GetBytes(strArrary[strArrary.Length - 1]);
+                ReadBinFile(MainWindow.ls.path);
             }
         }
 
