@@ -213,6 +213,7 @@ namespace ralletia.pages
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
             bindingTld2SetW.ValidationRules.Add(TempSet);
+            this.txtTld2SetW.SetBinding(TextBox.TextProperty, bindingTld2SetW);
 
             //humidity
             InputRangeRuleF humiditySet = new InputRangeRuleF { Min = 1, Max = 1000 };
