@@ -43,6 +43,13 @@ namespace ralletia.pages
             txtPrfW.SetBinding(TextBox.TextProperty, bdgLaserFreqSet);
             txtPrfW.ToolTip = "频率范围为" + minList[0].ToString() + "-" + maxList[0].ToString();
 
+            InputRangeRuleF rangePwmSet = new InputRangeRuleF() { Min = minList[1], Max = maxList[1] };
+            Binding bdgPwmSet = new Binding("PwmW")
+            { Source = MainWindow.ls, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus };
+            bdgPwmSet.ValidationRules.Add(rangePwmSet);
+            txtPwmW.SetBinding(TextBox.TextProperty, bdgPwmSet);
+            txtPwmW.ToolTip = "范围为" + minList[1].ToString() + "-" + maxList[1].ToString();
+
             Binding bdgLumRSet = new Binding("LumRW")
             { Source = MainWindow.ls, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus };
             InputRangeRuleF rangeLumRSet = new InputRangeRuleF() { Min = minList[1], Max = maxList[1] };
