@@ -21,8 +21,8 @@ namespace ralletia.pages
             // With no resolver, Load does not fetch any DTD or external entity the file refers to.
             xmlDoc.XmlResolver = null;
             // The file needs at least 17 Range nodes under /Limit/LimitRange, each with numeric
-            // min and max attributes, because indices 0, 1 and 16 are read below. Fewer nodes or a
-            // missing attribute throws here and the page is not built.
+            // min and max attributes, because indices 0, 1, 10 and 16 are read below. Fewer nodes or
+            // a missing attribute throws here and the page is not built.
             xmlDoc.Load("LimitRange.xml");
             string xPath = string.Format("/Limit/LimitRange/Range");
             XmlNodeList xml = xmlDoc.SelectNodes(xPath);
@@ -52,16 +52,16 @@ namespace ralletia.pages
 
             Binding bdgLumRSet = new Binding("LumRW")
             { Source = MainWindow.ls, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus };
-            InputRangeRuleF rangeLumRSet = new InputRangeRuleF() { Min = minList[1], Max = maxList[1] };
+            InputRangeRuleF rangeLumRSet = new InputRangeRuleF() { Min = minList[10], Max = maxList[10] };
             
             bdgLumRSet.ValidationRules.Add(rangeLumRSet);
             txtLumRW.SetBinding(TextBox.TextProperty, bdgLumRSet);
-            txtLumRW.ToolTip = "范围为" + minList[1].ToString() + "-" + maxList[1].ToString();
+            txtLumRW.ToolTip = "范围为" + minList[10].ToString() + "-" + maxList[10].ToString();
 
             Binding bdgPwmPRSet = new Binding("PwmPRW")
             { Source = MainWindow.ls, UpdateSourceTrigger = UpdateSourceTrigger.LostFocus };
-            // Index 16 is the power-ratio limit. Frequency uses index 0 and brightness uses index
-            // 1.
+            // Index 16 is the power-ratio limit. Frequency uses index 0, PWM index 1 and brightness
+            // index 10.
             InputRangeRuleF rangePwmPRSet = new InputRangeRuleF() { Min = minList[16], Max = maxList[16] };
             bdgPwmPRSet.ValidationRules.Add(rangePwmPRSet);
             txtPwmPRW.SetBinding(TextBox.TextProperty, bdgPwmPRSet);
