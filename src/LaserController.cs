@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Documents;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
 using System.Windows;
 
 using System.Xml.Linq;
@@ -3196,9 +3197,42 @@ namespace ralletia
         public bool SetInterLock = false;
 
         /// <summary>
-        /// Writes the six access-level passwords to config.xml, replacing the whole file on every
-        /// call. Exceptions from Save, such as a read-only file or folder, are not caught here and
-        /// reach the caller.
+        /// Marks a stored password: "pbkdf2:" + salt + ":" + PBKDF2-SHA256 hash, both Base64.
+        /// </summary>
+        private const string PwdHashPrefix = "pbkdf2:";
+
+        /// <summary>
+        /// Salted hash of a password, as config.xml keeps it. A value that is already a hash, or
+        /// null, is returned as it is.
+        /// </summary>
+        public static string HashPwd(string pwd)
+        {
+            if (pwd == null || pwd.StartsWith(PwdHashPrefix))
+                return pwd;
+            byte[] salt = new byte[16];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                rng.GetBytes(salt);
+            using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(pwd, salt, 10000, HashAlgorithmName.SHA256))
+                return PwdHashPrefix + Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(kdf.GetBytes(32));
+        }
+
+        /// <summary>
+        /// True when the entered password matches the stored one: a hash from config.xml, or a
+        /// plain value (the built-in ones, a password changed in this session, an older file).
+        /// </summary>
+        public static bool CheckPwd(string stored, string pwd)
+        {
+            if (stored == null || !stored.StartsWith(PwdHashPrefix))
+                return stored == pwd;
+            string[] parts = stored.Split(':');
+            using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(pwd, Convert.FromBase64String(parts[1]), 10000, HashAlgorithmName.SHA256))
+                return Convert.ToBase64String(kdf.GetBytes(32)) == parts[2];
+        }
+
+        /// <summary>
+        /// Writes the six access-level passwords to config.xml as salted hashes, replacing the
+        /// whole file on every call. Exceptions from Save, such as a read-only file or folder, are
+        /// not caught here and reach the caller.
         /// </summary>
         public void SaveParam()
         {
@@ -3217,12 +3251,12 @@ namespace ralletia
             // SetElementValue with a null value removes the child instead of writing it. A null
             // password is therefore left out of the file and comes back as null from OpenParam. An
             // empty string is written as an empty element and comes back as an empty string.
-            xe1.SetElementValue("eng", this.PwdEng);
-            xe1.SetElementValue("su", this.PwdSu);
-            xe1.SetElementValue("upg", this.PwdUpg);
-            xe1.SetElementValue("opti", this.PwdOpti);
-            xe1.SetElementValue("move", this.PwdMove);
-            xe1.SetElementValue("zero", this.PwdZero);
+            xe1.SetElementValue("eng", HashPwd(this.PwdEng));
+            xe1.SetElementValue("su", HashPwd(this.PwdSu));
+            xe1.SetElementValue("upg", HashPwd(this.PwdUpg));
+            xe1.SetElementValue("opti", HashPwd(this.PwdOpti));
+            xe1.SetElementValue("move", HashPwd(this.PwdMove));
+            xe1.SetElementValue("zero", HashPwd(this.PwdZero));
             // laser must sit directly under the root, because that is the only place OpenParam
             // looks for it.
             xe.Add(xe1);
@@ -3232,7 +3266,8 @@ namespace ralletia
             xe.Save("./config.xml");
         }
         /// <summary>
-        /// Loads the six access-level passwords from config.xml. Any exception while loading or
+        /// Loads the six access-level passwords from config.xml, as SaveParam hashed them (CheckPwd
+        /// compares an entry with them). Any exception while loading or
         /// reading replaces all six with the built-in values in the catch block. That covers a
         /// missing file, malformed XML, a file that cannot be opened, or a document without a laser
         /// element. Nothing is written back, so the file on disk stays as it was until SaveParam

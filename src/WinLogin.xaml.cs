@@ -45,38 +45,38 @@ namespace ralletia
                 MainWindow.RetryTimes = 0;   //成功后复原
                 this.Close();
             }
-            else if (MainWindow.ls.StrPwdEng == pwdNow.Password)
+            else if (LaserController.CheckPwd(MainWindow.ls.StrPwdEng, pwdNow.Password))
             {
                 // Checks run in order, so if two levels share a password the earlier level wins.
                 MainWindow.ls.UserLevel = UsrLvl.ulEng;
                 MainWindow.RetryTimes = 0;   //成功后复原
                 this.Close();
             }
-            else if (MainWindow.ls.StrPwdSu == pwdNow.Password)
+            else if (LaserController.CheckPwd(MainWindow.ls.StrPwdSu, pwdNow.Password))
             {
                 MainWindow.ls.UserLevel = UsrLvl.ulSu;
                 MainWindow.RetryTimes = 0;   //成功后复原
                 this.Close();
             }
-            else if (MainWindow.ls.StrPwdUpg == pwdNow.Password)
+            else if (LaserController.CheckPwd(MainWindow.ls.StrPwdUpg, pwdNow.Password))
             {
                 MainWindow.ls.UserLevel = UsrLvl.ulUpg;
                 MainWindow.RetryTimes = 0;   //成功后复原
                 this.Close();
             }
-            else if (MainWindow.ls.StrPwdOpti == pwdNow.Password)
+            else if (LaserController.CheckPwd(MainWindow.ls.StrPwdOpti, pwdNow.Password))
             {
                 MainWindow.ls.UserLevel = UsrLvl.ulOpti;
                 MainWindow.RetryTimes = 0;   //成功后复原
                 this.Close();
             }
-            else if (MainWindow.ls.StrPwdMove == pwdNow.Password)
+            else if (LaserController.CheckPwd(MainWindow.ls.StrPwdMove, pwdNow.Password))
             {
                 MainWindow.ls.UserLevel = UsrLvl.ulMove;
                 MainWindow.RetryTimes = 0;   //成功后复原
                 this.Close();
             }
-            else if (MainWindow.ls.StrPwdZero == pwdNow.Password)
+            else if (LaserController.CheckPwd(MainWindow.ls.StrPwdZero, pwdNow.Password))
             {
                 MainWindow.ls.UserLevel = UsrLvl.ulZero;
                 MainWindow.RetryTimes = 0;   //成功后复原

@@ -57,7 +57,7 @@ namespace ralletia
         {
             // Only StrPwdOrg is compared; StrPwdOld and PwdNew2 are never read or written by this
             // window.
-            if (StrPwdOrg == pwdOld.Password)
+            if (LaserController.CheckPwd(StrPwdOrg, pwdOld.Password))
             {
                 // Two empty entries also match here.
                 if (pwdNew.Password == pwdNew2.Password)

@@ -34,12 +34,14 @@ namespace ralletia.Tests
             saved.OpenParam();
             saved.StrPwdSu = "new-admin";
             saved.SaveParam();
+            Assert.DoesNotContain("new-admin", File.ReadAllText("config.xml"));
 
             var loaded = new LaserController();
             loaded.OpenParam();
 
-            Assert.Equal("new-admin", loaded.StrPwdSu);
-            Assert.Equal(saved.StrPwdEng, loaded.StrPwdEng);
+            Assert.True(LaserController.CheckPwd(loaded.StrPwdSu, "new-admin"));
+            Assert.False(LaserController.CheckPwd(loaded.StrPwdSu, "new-admin2"));
+            Assert.True(LaserController.CheckPwd(loaded.StrPwdEng, saved.StrPwdEng));
         }
 
         [Fact]
