@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -26,16 +27,15 @@ namespace ralletia
 
         private void BtnEnter_Click(object sender, RoutedEventArgs e)
         {
-            // Only an input of exactly 16 characters is parsed; any other length takes the else
+            // Only an input of exactly 16 hex digits is parsed; any other input takes the else
             // branch.
-            if (pwdEnter.Password.Length == 16)
+            if (Regex.IsMatch(pwdEnter.Password, @"\A[0-9A-Fa-f]{16}\z"))
             {
                 byte[] ascillist = System.Text.Encoding.ASCII.GetBytes(pwdEnter.Password);
                 for (int i = 0; i < 4; i++)
                 {
                     // Each word is four hex digits parsed in order, so "0123456789ABCDEF" gives
-                    // 0x0123, 0x4567, 0x89AB, 0xCDEF. A non-hex character makes Convert throw a
-                    // FormatException.
+                    // 0x0123, 0x4567, 0x89AB, 0xCDEF.
                     PassWord[i] = Convert.ToUInt16(pwdEnter.Password.Substring(4 * i, 4), 16);
                 }
                 this.DialogResult = true;

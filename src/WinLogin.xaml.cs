@@ -1,6 +1,7 @@
 namespace ralletia
 {
     using System;
+    using System.Text.RegularExpressions;
     using System.Windows;
     using System.Windows.Input;
 
@@ -29,11 +30,11 @@ namespace ralletia
             if (MainWindow.RetryTimes > 6)
             {
             }
-            else if (pwdNow.Password.Length == 16)
+            else if (Regex.IsMatch(pwdNow.Password, @"\A[0-9A-Fa-f]{16}\z"))
             {
-                // Any 16-character entry is taken as a code before the level passwords are
-                // compared, so a 16-character level password never logs in. Each 4-character group
-                // is hex ("00FF" gives 255); a non-hex character throws FormatException.
+                // Any entry of 16 hex digits is taken as a code before the level passwords are
+                // compared, so such a level password never logs in. Each 4-character group is hex
+                // ("00FF" gives 255); any other entry goes on to the level passwords.
                 for (int i = 0; i < 4; i++)
                 {
                     PassWord[i]=Convert.ToUInt16(pwdNow.Password.Substring(i * 4, 4),16);
