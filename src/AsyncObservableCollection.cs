@@ -22,9 +22,42 @@ namespace ralletia
         }
 
         /// <summary>
-        /// Only the notification is marshalled. The list itself is changed on whichever thread
-        /// called Add or Remove.
+        /// Runs a change of the list on the creator thread, so the list never changes while the
+        /// view reads it; its notifications are then raised there too.
         /// </summary>
+        private void ChangeOnCreatorThread(SendOrPostCallback change)
+        {
+            if (SynchronizationContext.Current == _synchronizationContext)
+                change(null);
+            else
+                _synchronizationContext.Send(change, null);
+        }
+
+        protected override void InsertItem(int index, T item)
+        {
+            ChangeOnCreatorThread(_ => base.InsertItem(index, item));
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            ChangeOnCreatorThread(_ => base.RemoveItem(index));
+        }
+
+        protected override void SetItem(int index, T item)
+        {
+            ChangeOnCreatorThread(_ => base.SetItem(index, item));
+        }
+
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            ChangeOnCreatorThread(_ => base.MoveItem(oldIndex, newIndex));
+        }
+
+        protected override void ClearItems()
+        {
+            ChangeOnCreatorThread(_ => base.ClearItems());
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             if (SynchronizationContext.Current == _synchronizationContext)

@@ -7,11 +7,19 @@ namespace ralletia.Tests
 {
     public class AsyncObservableCollectionTests
     {
-        /// <summary>Runs what is sent to it inline, with itself as the current context.</summary>
+        /// <summary>
+        /// Runs what is sent to it inline, with itself as the current context, and notes how many
+        /// items the watched list held when the first call was sent.
+        /// </summary>
         private class RecordingContext : SynchronizationContext
         {
+            public System.Collections.ICollection Watched;
+            public int? CountWhenSent;
+
             public override void Send(SendOrPostCallback d, object state)
             {
+                if (CountWhenSent == null && Watched != null)
+                    CountWhenSent = Watched.Count;
                 SynchronizationContext old = Current;
                 SetSynchronizationContext(this);
                 try { d(state); }
@@ -20,7 +28,7 @@ namespace ralletia.Tests
         }
 
         [Fact]
-        public void AddFromWorkerThreadRaisesCollectionChangedThroughCreatorContext()
+        public void AddFromWorkerThreadChangesAndRaisesThroughCreatorContext()
         {
             SynchronizationContext old = SynchronizationContext.Current;
             var creatorContext = new RecordingContext();
@@ -28,6 +36,7 @@ namespace ralletia.Tests
             try
             {
                 var alarms = new AsyncObservableCollection<AlarmMessage>();
+                creatorContext.Watched = alarms;
                 SynchronizationContext raisedIn = null;
                 NotifyCollectionChangedAction? action = null;
                 alarms.CollectionChanged += (s, e) => { raisedIn = SynchronizationContext.Current; action = e.Action; };
@@ -36,6 +45,8 @@ namespace ralletia.Tests
                 worker.Start();
                 worker.Join();
 
+                // The worker's Add reaches the creator context before the list has changed.
+                Assert.Equal(0, creatorContext.CountWhenSent);
                 Assert.Same(creatorContext, raisedIn);
                 Assert.Equal(NotifyCollectionChangedAction.Add, action);
                 Assert.Single(alarms);
