@@ -9,6 +9,7 @@ namespace ralletia
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Drawing;
+    using System.Globalization;
     using System.IO;
     using System.Threading;
     using System.Windows.Forms;
@@ -63,8 +64,8 @@ namespace ralletia
             // first construction. LimitRange.xml needs at least 16 Range nodes or Load fails.
             foreach (XmlNode node in list)
             {
-                ChartMin.Add((float)Convert.ToDouble(node.Attributes["min"].Value));
-                ChartMax.Add((float)Convert.ToDouble(node.Attributes["max"].Value));
+                ChartMin.Add((float)Convert.ToDouble(node.Attributes["min"].Value, CultureInfo.InvariantCulture));
+                ChartMax.Add((float)Convert.ToDouble(node.Attributes["max"].Value, CultureInfo.InvariantCulture));
             }
             MainWindow.ls.fAverValueS = "0";
             MainWindow.ls.fMaxValueS = "0";

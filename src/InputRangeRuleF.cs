@@ -27,22 +27,22 @@ namespace ralletia
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             float f = 0;
-            // float.Parse uses the thread's current culture, not the cultureInfo argument, so the
-            // decimal separator follows the thread setting.
+            // The text is parsed with the binding's culture, the one it was formatted with.
             try
             {
                 // Empty text stays 0 and passes only when the range includes 0; null or non-string
                 // input fails through the catch.
                 if (((string)value).Length > 0)
-                    f = float.Parse((string)value);
+                    f = float.Parse((string)value, cultureInfo);
             }
             catch (Exception e)
             {
 
                 return new ValidationResult(false, "输入不正确" + e.Message);
              }
-            // Both bounds are inclusive; with the default 0 and 0 only zero is accepted.
-            if (f<m_fMin || f > m_fMax)
+            // Both bounds are inclusive; with the default 0 and 0 only zero is accepted. NaN is
+            // in no range.
+            if (float.IsNaN(f) || f<m_fMin || f > m_fMax)
             {
                 return new ValidationResult(false,"请输入 " + Min.ToString() + " ~ " + Max.ToString() + "之间的数值！");
             }

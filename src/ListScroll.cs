@@ -24,8 +24,9 @@ namespace ralletia
             {
                 if (newValue)
                 {
-                    // This handler is added on each Loaded event, so a control that loads more
-                    // than once gains extra CollectionChanged handlers.
+                    // Each Loaded event replaces the CollectionChanged handler of the load before,
+                    // so a control that loads more than once keeps one.
+                    NotifyCollectionChangedEventHandler scroll = null;
                     lvBaseLog.Loaded += delegate (object ss, RoutedEventArgs ee)
                     {
                         ScrollViewer child = WpfTreeHelper.FindChild<ScrollViewer>(lvBaseLog);
@@ -33,10 +34,12 @@ namespace ralletia
                         // is never wired for that load.
                         if (child != null)
                         {
-                            ((INotifyCollectionChanged)lvBaseLog.Items).CollectionChanged += delegate (object sss, NotifyCollectionChangedEventArgs eee)
+                            ((INotifyCollectionChanged)lvBaseLog.Items).CollectionChanged -= scroll;
+                            scroll = delegate (object sss, NotifyCollectionChangedEventArgs eee)
                             {
                                 child.ScrollToEnd();
                             };
+                            ((INotifyCollectionChanged)lvBaseLog.Items).CollectionChanged += scroll;
                         }
                     };
                 }

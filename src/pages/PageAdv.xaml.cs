@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows;
@@ -45,8 +46,8 @@ namespace ralletia.pages
             // field.
             foreach (XmlNode xn in nodeList)
             {
-                ListMin.Add((float)Convert.ToDouble(xn.Attributes["min"].Value));
-                ListMax.Add((float)Convert.ToDouble(xn.Attributes["max"].Value));
+                ListMin.Add((float)Convert.ToDouble(xn.Attributes["min"].Value, CultureInfo.InvariantCulture));
+                ListMax.Add((float)Convert.ToDouble(xn.Attributes["max"].Value, CultureInfo.InvariantCulture));
             }
 
             //Prf

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -32,8 +33,8 @@ namespace ralletia.pages
             List<float> maxList = new List<float>();
             foreach(XmlNode node in xml)
             {
-                minList.Add((float)Convert.ToDouble(node.Attributes["min"].Value));
-                maxList.Add((float)Convert.ToDouble(node.Attributes["max"].Value));
+                minList.Add((float)Convert.ToDouble(node.Attributes["min"].Value, CultureInfo.InvariantCulture));
+                maxList.Add((float)Convert.ToDouble(node.Attributes["max"].Value, CultureInfo.InvariantCulture));
             }
 
             InputRangeRuleF rangeLaserFreqSet = new InputRangeRuleF() { Min = minList[0], Max = maxList[0] };
