@@ -16,7 +16,7 @@ namespace ralletia
     {
         private double _trend1, _trend2;
         public BackgroundWorker bkgMonitor;
-        public static int count = 0;
+        public int count = 0;
         public WinMonitor()
         {
             InitializeComponent();
@@ -39,6 +39,7 @@ namespace ralletia
             };
             MainWindow.ls.Labels = new List<string> { "1", "3", "2", "4" };
             StartMonitor();
+            Closed += delegate { bkgMonitor.CancelAsync(); };
         }
 
         private void StartMonitor()
@@ -58,31 +59,33 @@ namespace ralletia
 
         private void BkgMonitor_DoWork(object sender, DoWorkEventArgs e)
         {
-            // The inner loop never exits, so this cancellation check is only read once, before the
-            // first sample.
+            // Both loops end once the worker is cancelled, as closing the window does.
             while (!bkgMonitor.CancellationPending)
             {
-                while (true)
+                while (!bkgMonitor.CancellationPending)
                 {
                     Thread.Sleep(1000);
                     _trend1 = MainWindow.ls.Tk1;
                     _trend2 = MainWindow.ls.Tk2;
-                    // Labels and both series grow by one entry per second. They are changed from
-                    // the worker thread, not the UI thread.
-                    MainWindow.ls.Labels.Add(DateTime.Now.ToString());
-                    MainWindow.ls.SeriesCollection[0].Values.Add(_trend1);
-                    MainWindow.ls.SeriesCollection[1].Values.Add(_trend2);
-                    count++;
-                    // count is static and never reset. After it passes 100, every tick removes the
-                    // oldest entry, so each list keeps a steady length.
-                    if (count > 100)
+                    // Labels and both series grow by one entry per second. They are changed on
+                    // the UI thread, which draws them.
+                    Dispatcher.Invoke(() =>
                     {
-                        // The series start with one value and the labels with four, so labels and
-                        // points stay offset from each other by that difference.
-                        MainWindow.ls.Labels.RemoveAt(0);
-                        MainWindow.ls.SeriesCollection[0].Values.RemoveAt(0);
-                        MainWindow.ls.SeriesCollection[1].Values.RemoveAt(0);
-                    }
+                        MainWindow.ls.Labels.Add(DateTime.Now.ToString());
+                        MainWindow.ls.SeriesCollection[0].Values.Add(_trend1);
+                        MainWindow.ls.SeriesCollection[1].Values.Add(_trend2);
+                        count++;
+                        // count belongs to this window. After it passes 100, every tick removes
+                        // the oldest entry, so each list keeps a steady length.
+                        if (count > 100)
+                        {
+                            // The series start with one value and the labels with four, so labels
+                            // and points stay offset from each other by that difference.
+                            MainWindow.ls.Labels.RemoveAt(0);
+                            MainWindow.ls.SeriesCollection[0].Values.RemoveAt(0);
+                            MainWindow.ls.SeriesCollection[1].Values.RemoveAt(0);
+                        }
+                    });
                 }
             }
         }
