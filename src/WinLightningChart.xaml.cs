@@ -16,8 +16,8 @@ namespace ralletia
     public partial class WinLightningChart : Window
     {
         /// <summary>
-        /// The timer is static, so every window instance adds its own Tick handler to the same
-        /// timer and sets its interval again.
+        /// The timer is static, so every open window has its own Tick handler on the same timer
+        /// and sets its interval again; a window takes its handler off when it closes.
         /// </summary>
         private static DispatcherTimer readDataTimer = new DispatcherTimer();
         private double[] trendX = new double[1];
@@ -66,6 +66,7 @@ namespace ralletia
             readDataTimer.Tick += InitializeChart;
             readDataTimer.Interval = new TimeSpan(0, 0, 0, 1);
             readDataTimer.Start();
+            Closed += delegate { readDataTimer.Tick -= InitializeChart; };
         }
 
         private void InitializeChart(object sender, EventArgs e)
