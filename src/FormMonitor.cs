@@ -82,7 +82,8 @@ namespace ralletia
                 // Min starts from the current reading. Left at "0", a non-negative reading would
                 // never replace it.
                 MainWindow.ls.fMinValueS = MainWindow.ls.Power.ToString();
-                this.StartMonitor();
+                // Started after FormMonitor_Load, which makes the workbook and the Power series.
+                this.Load += delegate { this.StartMonitor(); };
                 this.btnStart.Enabled = false;
                 this.btnClear.Enabled = false;
             }
@@ -96,9 +97,8 @@ namespace ralletia
                 // pre-creates.
                 if (timer < 0xc350)
                 {
-                    // An empty box means 1 s. Text that is not an integer throws in
-                    // Convert.ToInt32, outside the try, which ends DoWork.
-                    if (this.txtMonitorTime.Text == "")
+                    // An empty box, or text that is not an integer, means 1 s.
+                    if (!int.TryParse(this.txtMonitorTime.Text, out _))
                     {
                         this.interval = "1";
                     }
@@ -117,21 +117,26 @@ namespace ralletia
                         MainWindow.ls.MonitorTime = Environment.TickCount;
                         try
                         {
-                            this.chart1.Series["Power"].Points.AddXY((double)timer, (double)MainWindow.ls.Power);
+                            // The chart and the values bound to the text boxes are changed on the
+                            // form's thread.
+                            this.Invoke((MethodInvoker)delegate { this.chart1.Series["Power"].Points.AddXY((double)timer, (double)MainWindow.ls.Power); });
                             this.CreateReport(timer);
                             fsum += MainWindow.ls.Power;
-                            // The current sample is already in fsum and timer is not yet
-                            // incremented, hence timer + 1. For example, readings 10, 20, 30 give
-                            // 60 / 3 = 20.
-                            MainWindow.ls.fAverValueS = (fsum / ((float)(timer + 1))).ToString();
-                            if (MainWindow.ls.Power > Convert.ToDouble(MainWindow.ls.fMaxValueS))
+                            this.Invoke((MethodInvoker)delegate
                             {
-                                MainWindow.ls.fMaxValueS = MainWindow.ls.Power.ToString();
-                            }
-                            if (MainWindow.ls.Power < Convert.ToDouble(MainWindow.ls.fMinValueS))
-                            {
-                                MainWindow.ls.fMinValueS = MainWindow.ls.Power.ToString();
-                            }
+                                // The current sample is already in fsum and timer is not yet
+                                // incremented, hence timer + 1. For example, readings 10, 20, 30
+                                // give 60 / 3 = 20.
+                                MainWindow.ls.fAverValueS = (fsum / ((float)(timer + 1))).ToString();
+                                if (MainWindow.ls.Power > Convert.ToDouble(MainWindow.ls.fMaxValueS))
+                                {
+                                    MainWindow.ls.fMaxValueS = MainWindow.ls.Power.ToString();
+                                }
+                                if (MainWindow.ls.Power < Convert.ToDouble(MainWindow.ls.fMinValueS))
+                                {
+                                    MainWindow.ls.fMinValueS = MainWindow.ls.Power.ToString();
+                                }
+                            });
                             // If anything above throws, this increment is skipped. The next
                             // reading then reuses the same row and x value, although the chart
                             // point may already have been added.
@@ -145,8 +150,9 @@ namespace ralletia
                 }
                 else
                 {
-                    // Reaching the limit ends the loop without CreateChart. Only the Stop path
-                    // writes the summary and the workbook chart.
+                    // Reaching the limit stops as the Stop button does, with the summary and the
+                    // workbook chart.
+                    bstop = true;
                     this.bkgMonitor.CancelAsync();
                 }
                 if (bstop)
@@ -157,9 +163,12 @@ namespace ralletia
                         // CreateReport on the same file.
                         CreateChart();
                         this.bkgMonitor.CancelAsync();
-                        this.btnStart.Enabled = true;
-                        this.btnClear.Enabled = true;
-                        this.btnStop.Enabled = false;
+                        this.Invoke((MethodInvoker)delegate
+                        {
+                            this.btnStart.Enabled = true;
+                            this.btnClear.Enabled = true;
+                            this.btnStop.Enabled = false;
+                        });
                     }
                     // Clearing the flag keeps a later Start from stopping immediately.
                     bstop = false;
@@ -207,7 +216,7 @@ namespace ralletia
                 {
                     sheet.CreateRow(i + 2).CreateCell(0).SetCellValue(0.0);
                 }
-                FileStream stream2 = new FileStream(path, FileMode.Open);
+                FileStream stream2 = new FileStream(path, FileMode.Create);
                 workbook.Write(stream2);
                 stream2.Close();
                 stream.Close();
@@ -280,8 +289,8 @@ namespace ralletia
             this.chart1.ChartAreas[0].AxisY.MajorGrid.LineColor = Color.LightGray;
             this.chart1.Series.Add("Power");
             this.chart1.Series["Power"].ChartType = SeriesChartType.Line;
-            // This lets DoWork read txtMonitorTime and toggle the buttons from the worker thread
-            // without the cross-thread exception.
+            // This lets DoWork read txtMonitorTime from the worker thread without the cross-thread
+            // exception.
             Control.CheckForIllegalCrossThreadCalls = false;
         }
 
@@ -524,7 +533,7 @@ namespace ralletia
                 ISheet sheet = workbook.GetSheet("功率记录");
                 sheet.GetRow(count + 2).CreateCell(0).SetCellValue((double)(count + 1));
                 sheet.GetRow(count + 2).CreateCell(1).SetCellValue((double)MainWindow.ls.Power);
-                FileStream stream2 = new FileStream(path, FileMode.Open);
+                FileStream stream2 = new FileStream(path, FileMode.Create);
                 workbook.Write(stream2);
                 stream2.Close();
                 stream.Close();
@@ -559,14 +568,14 @@ namespace ralletia
                 axis2.IsVisible = true;
                 axis2.Minimum = (double)ChartMin[15];
                 axis2.Maximum = (double)ChartMax[15];
-                // The range is inclusive. For example, timer = 10 gives rows 2 to 12, which holds
-                // ten readings plus the next row.
-                IChartDataSource<double> xs = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(2, 2 + timer, 0, 0));
-                IChartDataSource<double> ys = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(2, 2 + timer, 1, 1));
+                // The range is inclusive. For example, timer = 10 gives rows 2 to 11, the ten
+                // readings; with no reading it is row 2 alone.
+                IChartDataSource<double> xs = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(2, 1 + Math.Max(timer, 1), 0, 0));
+                IChartDataSource<double> ys = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(2, 1 + Math.Max(timer, 1), 1, 1));
                 ILineChartSeries<double, double> series1 = data.AddSeries(xs, ys);
                 series1.SetTitle("功率");
                 chart.Plot(data, axis, axis2);
-                FileStream stream2 = new FileStream(path, FileMode.Open);
+                FileStream stream2 = new FileStream(path, FileMode.Create);
                 workbook.Write(stream2);
                 stream2.Close();
                 stream.Close();
