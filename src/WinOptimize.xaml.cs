@@ -388,9 +388,9 @@ namespace ralletia
         private void Tk2ResetInitVal()
         {
             //重置三倍频设定值
-            MainWindow.ls.Tk2SetW = (float)(OptimizeTk2UpSet[0] - 0.2);
-            // OptimizeTk2UpSet[0] is the first up step, which was 0.2 above the start, so
-            // subtracting 0.2 returns to the start, e.g. 45.5 − 0.2 = 45.3 → 453.
+            // Back to the setpoint this sweep started from (a re-run starts from the chosen edge),
+            // e.g. 45.3 → 453.
+            MainWindow.ls.Tk2SetW = (float)Tk2InitialTemp;
             SetVal[0] = (ushort)(MainWindow.ls.Tk2SetW * 10 + 0.5);
             MainWindow.WriteRegs(18, ref SetVal);
             MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "三倍频设为" + MainWindow.ls.Tk2SetW + "℃", Appeared = DateTime.Now });
@@ -599,7 +599,7 @@ namespace ralletia
         private void Tk1ResetInitVal()
         {
             //重置二倍频设定值
-            MainWindow.ls.Tk1SetW = (float)(OptimizeTk1UpSet[0] - 0.2);
+            MainWindow.ls.Tk1SetW = (float)Tk1InitialTemp;
             SetVal[0] = (ushort)(MainWindow.ls.Tk1SetW * 10 + 0.5);
             MainWindow.WriteRegs(17, ref SetVal);
             MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "二倍频设为" + MainWindow.ls.Tk1SetW, Appeared = DateTime.Now });
@@ -704,6 +704,13 @@ namespace ralletia
                     MainWindow.WriteRegs(17, ref SetVal);
                     if (tempIndex2 == 2)
                         MainWindow.ls.SetTk1DownOptimize = true;
+                }
+                // Read back, so that a re-sweep starts from the chosen setpoint.
+                Thread.Sleep(500);
+                if (MainWindow.ReadInputRegs(17, ref uaVal))
+                {
+                    MainWindow.ls.Tk1Set = uaVal[0] / 10.0f;
+                    MainWindow.ls.Tk2Set = uaVal[1] / 10.0f;
                 }
             }
             Thread.Sleep(1000);
@@ -828,7 +835,7 @@ namespace ralletia
             for (int i = 6; i > 3; i--)
             {
                 cell = sheet.CreateRow(i).CreateCell(1);
-                cell.SetCellValue(OptimizeTk1UpSet[j].ToString("0.0"));
+                cell.SetCellValue(Convert.ToDouble(OptimizeTk1UpSet[j].ToString("0.0")));
                 j++;
             }
             //二倍频增大时的优化数据单元（功率）
@@ -838,19 +845,19 @@ namespace ralletia
             for (int i = 2; i < 12; i++)
             {
                 cell = sheet.GetRow(6).CreateCell(i);
-                cell.SetCellValue(PowerTk1UpValue[j].ToString("0.00"));
+                cell.SetCellValue(Convert.ToDouble(PowerTk1UpValue[j].ToString("0.00")));
                 j++;
             }
             for (int i = 2; i < 12; i++)
             {
                 cell = sheet.GetRow(5).CreateCell(i);
-                cell.SetCellValue(PowerTk1UpValue[j].ToString("0.00"));
+                cell.SetCellValue(Convert.ToDouble(PowerTk1UpValue[j].ToString("0.00")));
                 j++;
             }
             for (int i = 2; i < 12; i++)
             {
                 cell = sheet.GetRow(4).CreateCell(i);
-                cell.SetCellValue(PowerTk1UpValue[j].ToString("0.00"));
+                cell.SetCellValue(Convert.ToDouble(PowerTk1UpValue[j].ToString("0.00")));
                 j++;
             }
             j = 0;
@@ -1021,7 +1028,7 @@ namespace ralletia
             (bottomAxis as NPOI.SS.UserModel.Charts.IChartAxis).IsVisible = false;
 
             // Series data: rows 4..6 of column 1 (the up-step setpoints) and column 2 (the first
-            // sample of each up step). The cells were written as text.
+            // sample of each up step). Those cells are written as numbers.
             var leftData = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(4, 6, 1, 1));
             var bottomData = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(4, 6, 2, 2));
 
@@ -1045,6 +1052,14 @@ namespace ralletia
                 MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "请等待……", Appeared = DateTime.Now });
                 MainWindow.manualReset.Set();
                 MainWindow.ls.StrOptiPause = "开始";
+                // The stopped pass writes no report.
+                MainWindow.ls.SetOptimize = false;
+            }
+            else if (bkgOptimize != null && bkgOptimize.IsBusy)
+            {
+                // The stopped worker is still finishing its pass; a second one would drive the
+                // device beside it.
+                MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "请等待……", Appeared = DateTime.Now });
             }
             else
             {
