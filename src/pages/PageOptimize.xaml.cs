@@ -141,9 +141,21 @@ namespace ralletia.pages
                 QsModeOrigin = StdRedVals[30];
                 GateModeOrigin = StdRedVals[29];
             }
+            else
+            {
+                // Without the saved values nothing could be put back, so the run stops before
+                // InitParam changes the device, and Optimize writes nothing back.
+                MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "Comm Error!", Appeared = DateTime.Now });
+                MainWindow.ls.SetOptimize = false;
+                MainWindow.ls.StrOptiPause = "START";
+                MainWindow.manualReset.Set();
+                bkgOptimize.CancelAsync();
+            }
         }
         private void InitParam()
         {
+            if (MainWindow.ls.StrOptiPause == "START")
+                return;
             OptimizeTk1UpSet = new double[3];
             OptimizeTk1DownSet = new double[3];
             OptimizeTk2UpSet = new double[3];
@@ -348,10 +360,10 @@ namespace ralletia.pages
         {
             if (MainWindow.ls.StrOptiPause == "START")          //停止优化
                 return;
-            // Goes back to the starting point, which is the first up step minus 0.2, so the down
-            // search starts from the same base temperature. The 25 s wait covers the larger
-            // temperature swing.
-            MainWindow.ls.Tk2SetW = (float)(OptimizeTk2UpSet[0] - 0.2);
+            // Goes back to the starting point saved by RecordTk2InitPower, so the down search
+            // starts from the same base temperature. The 25 s wait covers the larger temperature
+            // swing.
+            MainWindow.ls.Tk2SetW = (float)Tk2InitialTemp;
             SetVal[0] = (ushort)(MainWindow.ls.Tk2SetW * 10f + 0.5);
             MainWindow.WriteRegs(18, ref SetVal);
             MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "Tk2 set to " + MainWindow.ls.Tk2SetW.ToString() + "℃", Appeared = DateTime.Now });
@@ -619,7 +631,7 @@ namespace ralletia.pages
         {
             if (MainWindow.ls.StrOptiPause == "START")          //停止优化
                 return;
-            MainWindow.ls.Tk1SetW = (float)(OptimizeTk1UpSet[0] - 0.2);
+            MainWindow.ls.Tk1SetW = (float)Tk1InitialTemp;
             SetVal[0] = (ushort)(MainWindow.ls.Tk1SetW * 10f + 0.5);
             MainWindow.WriteRegs(17, ref SetVal);
             MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "TK1 set to " + MainWindow.ls.Tk1SetW.ToString() + "℃", Appeared = DateTime.Now });
@@ -842,14 +854,13 @@ namespace ralletia.pages
             // The report is written before the stop check, so a stopped run still leaves a file
             // with whatever data was collected.
             CreateReport(6);
-            if (MainWindow.ls.StrOptiPause == "START")          //停止优化
-                return;
+            bool stopped = MainWindow.ls.StrOptiPause == "START";          //停止优化
             if (MainWindow.ls.SetOptimize)
             {
-                // Choosing No puts both temperatures back to their saved values. Choosing Yes
-                // keeps the tuned temperatures. In both cases the other registers changed by
-                // InitParam are restored and the worker is cancelled.
-                if (MessageBox.Show("Tk1 temp is " + Tk1PostTemp.ToString("0.0") + ",Tk2 temp is " + Tk2PostTemp.ToString("0.0") + ",Power is " + PostTotalPowerAvg.ToString("0.00") + "\r\nPlease confirm whether to use！", "Result", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
+                // Choosing No, or a stopped run, puts both temperatures back to their saved
+                // values. Choosing Yes keeps the tuned temperatures. In both cases the other
+                // registers changed by InitParam are restored and the worker is cancelled.
+                if (stopped || MessageBox.Show("Tk1 temp is " + Tk1PostTemp.ToString("0.0") + ",Tk2 temp is " + Tk2PostTemp.ToString("0.0") + ",Power is " + PostTotalPowerAvg.ToString("0.00") + "\r\nPlease confirm whether to use！", "Result", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 {
                     SetVal[0] = (ushort)(Tk1Origin * 10f + 0.5);
                     MainWindow.WriteRegs(17, ref SetVal);
@@ -857,11 +868,11 @@ namespace ralletia.pages
                     SetVal[0] = (ushort)(Tk2Origin * 10f + 0.5);
                     MainWindow.WriteRegs(18, ref SetVal);
                     Thread.Sleep(500);
-                    // No 0.5 is added before this cast, unlike the temperature writes, so the
-                    // value is cut off rather than rounded.
-                    SetVal[0] = (ushort)(PwmOrigin * 1000f);
+                    // 0.5 is added before the cast, as for the temperatures, so the value is
+                    // rounded and not cut off.
+                    SetVal[0] = (ushort)(PwmOrigin * 1000f + 0.5);
                     MainWindow.WriteRegs(16, ref SetVal);
-                    SetVal[0] = (ushort)(FreqOrigin * 100f);
+                    SetVal[0] = (ushort)(FreqOrigin * 100f + 0.5);
                     MainWindow.WriteRegs(9, ref SetVal);
                     SetVal[0] = 0;
                     if (QsExtOrigin)
@@ -883,9 +894,9 @@ namespace ralletia.pages
                 else
                 {
                     Thread.Sleep(500);
-                    SetVal[0] = (ushort)(PwmOrigin * 1000f);
+                    SetVal[0] = (ushort)(PwmOrigin * 1000f + 0.5);
                     MainWindow.WriteRegs(16, ref SetVal);
-                    SetVal[0] = (ushort)(FreqOrigin * 100f);
+                    SetVal[0] = (ushort)(FreqOrigin * 100f + 0.5);
                     MainWindow.WriteRegs(9, ref SetVal);
                     SetVal[0] = 0;
                     if (QsExtOrigin)
@@ -1002,7 +1013,7 @@ namespace ralletia.pages
             for (int i = 6; i > 3; i--)
             {
                 ICell celltk1 = sheet.CreateRow(i).CreateCell(1);
-                celltk1.SetCellValue(OptimizeTk1UpSet[i1].ToString("0.0"));
+                celltk1.SetCellValue(Convert.ToDouble(OptimizeTk1UpSet[i1].ToString("0.0")));
                 i1 += 1;
             }
 
@@ -1034,15 +1045,15 @@ namespace ralletia.pages
             for (int i = 6; i > 3; i--)
             {
                 ICell cellOpt = sheet.GetRow(i).CreateCell(2 + count);
-                // The averages are stored as numbers rather than text so the chart ranges can read
-                // them. The temperatures and samples are stored as text.
+                // The averages and temperatures are stored as numbers rather than text so the chart
+                // ranges can read them. The samples are stored as text.
                 cellOpt.SetCellValue(Convert.ToDouble(OptimizeTk1UpValue[i1].ToString("0.00")));
                 i1 += 1;
             }
 
             //箂1初始值
             ICell eT1T = sheet.CreateRow(7).CreateCell(1);
-            eT1T.SetCellValue(Tk1InitialTemp.ToString("0.0"));
+            eT1T.SetCellValue(Convert.ToDouble(Tk1InitialTemp.ToString("0.0")));
             i1 = 0;
             for (int i = 2; i < (2 + count); i++)
             {
@@ -1058,7 +1069,7 @@ namespace ralletia.pages
             for (int i = 8; i < 11; i++)
             {
                 ICell cellT1 = sheet.CreateRow(i).CreateCell(1);
-                cellT1.SetCellValue(OptimizeTk1DownSet[i1].ToString("0.0"));
+                cellT1.SetCellValue(Convert.ToDouble(OptimizeTk1DownSet[i1].ToString("0.0")));
                 i1 += 1;
             }
 
@@ -1119,7 +1130,7 @@ namespace ralletia.pages
             for (int j = 14; j > 11; j--)
             {
                 ICell cell4 = sheet.CreateRow(j).CreateCell(1);
-                cell4.SetCellValue(OptimizeTk2UpSet[i1].ToString("0.0"));
+                cell4.SetCellValue(Convert.ToDouble(OptimizeTk2UpSet[i1].ToString("0.0")));
                 i1 += 1;
             }
             i1 = 0;
@@ -1155,7 +1166,7 @@ namespace ralletia.pages
             //箂2初始值
 
             ICell cellT2 = sheet.CreateRow(15).CreateCell(1);
-            cellT2.SetCellValue(Tk2InitialTemp.ToString("0.0"));
+            cellT2.SetCellValue(Convert.ToDouble(Tk2InitialTemp.ToString("0.0")));
             i1 = 0;
             for (int i = 2; i < (2 + count); i++)
             {
@@ -1170,7 +1181,7 @@ namespace ralletia.pages
             for (int i = 16; i < 19; i++)
             {
                 ICell cell4 = sheet.CreateRow(i).CreateCell(1);
-                cell4.SetCellValue(OptimizeTk2DownSet[i1].ToString("0.0"));
+                cell4.SetCellValue(Convert.ToDouble(OptimizeTk2DownSet[i1].ToString("0.0")));
                 i1 += 1;
             }
             i1 = 0;
@@ -1251,6 +1262,12 @@ namespace ralletia.pages
                 MainWindow.manualReset.Set();
                 MainWindow.ls.StrOptiPause = "开始";
             }
+            else if (bkgOptimize != null && bkgOptimize.IsBusy)
+            {
+                // The stopped worker is still finishing its stage; a second one would drive the
+                // device beside it.
+                MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "请等待……", Appeared = DateTime.Now });
+            }
             else
             {
                 StartOptimize();
@@ -1288,6 +1305,12 @@ namespace ralletia.pages
                         MainWindow.manualReset.Set();
                         bkgOptimize.CancelAsync();
                     }
+                }
+                else if (bkgOptimize != null && bkgOptimize.IsBusy)
+                {
+                    // The stopped worker is still finishing its stage; a second one would drive
+                    // the device beside it.
+                    MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "Please wait……", Appeared = DateTime.Now });
                 }
                 else
                 {
