@@ -851,10 +851,10 @@ namespace ralletia.pages
 
         private void Optimize()
         {
-            // The report is written before the stop check, so a stopped run still leaves a file
-            // with whatever data was collected.
-            CreateReport(6);
             bool stopped = MainWindow.ls.StrOptiPause == "START";          //停止优化
+            // A stopped run writes no report, so an earlier report of the day is kept.
+            if (!stopped && MainWindow.ls.SetOptimize)
+                CreateReport(6);
             if (MainWindow.ls.SetOptimize)
             {
                 // Choosing No, or a stopped run, puts both temperatures back to their saved
