@@ -3267,11 +3267,10 @@ namespace ralletia
         }
         /// <summary>
         /// Loads the six access-level passwords from config.xml, as SaveParam hashed them (CheckPwd
-        /// compares an entry with them). Any exception while loading or
-        /// reading replaces all six with the built-in values in the catch block. That covers a
-        /// missing file, malformed XML, a file that cannot be opened, or a document without a laser
-        /// element. Nothing is written back, so the file on disk stays as it was until SaveParam
-        /// runs.
+        /// compares an entry with them). Any exception while loading or reading replaces all six
+        /// with the built-in values in the catch block. That covers a missing file, malformed XML,
+        /// a file that cannot be opened, or a document without a laser element. Nothing is written
+        /// back, so the file on disk stays as it was until SaveParam runs.
         /// </summary>
         public void OpenParam()
         {
