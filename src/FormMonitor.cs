@@ -44,7 +44,7 @@ namespace ralletia
         public static bool bclear = false;
         public static int X;
         public static int Y;
-        public static int MoniterTime;
+        public static int MonitorInterval;
         public static float fsum = 0f;
         public static List<float> ChartMin = new List<float>();
         public static List<float> ChartMax = new List<float>();
@@ -54,7 +54,7 @@ namespace ralletia
             this.InitializeComponent();
             // The last-sample time is backdated by 60000 ms so the first elapsed check passes at
             // once for intervals under 60 s. For example, with the default 1 s, 60000 > 1000.
-            MainWindow.ls.MonitorTime = Environment.TickCount - 0xea60;
+            MainWindow.ls.MonitorTime = Environment.TickCount - 60000;
             Thread.Sleep(20);
             XmlDocument document = new XmlDocument();
             document.Load("LimitRange.xml");
@@ -95,7 +95,7 @@ namespace ralletia
             {
                 // Stops at 50000 samples, matching the 50000 data rows that CreateExcel
                 // pre-creates.
-                if (timer < 0xc350)
+                if (timer < 50000)
                 {
                     // An empty box, or text that is not an integer, means 1 s.
                     if (!int.TryParse(this.txtMonitorTime.Text, out _))
@@ -107,10 +107,10 @@ namespace ralletia
                         this.interval = this.txtMonitorTime.Text;
                     }
                     // Converts seconds to ms, e.g. "5" gives 5000.
-                    MoniterTime = Convert.ToInt32(this.interval) * 0x3e8;
+                    MonitorInterval = Convert.ToInt32(this.interval) * 1000;
                     // Environment.TickCount wraps, but unchecked int subtraction still yields the
                     // elapsed ms across the wrap.
-                    if ((Environment.TickCount - MainWindow.ls.MonitorTime) > MoniterTime)
+                    if ((Environment.TickCount - MainWindow.ls.MonitorTime) > MonitorInterval)
                     {
                         // Resetting the time before sampling measures the interval from sample
                         // start to sample start.
@@ -119,7 +119,7 @@ namespace ralletia
                         {
                             // The chart and the values bound to the text boxes are changed on the
                             // form's thread.
-                            this.Invoke((MethodInvoker)delegate { this.chart1.Series["Power"].Points.AddXY((double)timer, (double)MainWindow.ls.Power); });
+                            this.Invoke((MethodInvoker)delegate { this.chart1.Series["Power"].Points.AddXY(timer, MainWindow.ls.Power); });
                             this.CreateReport(timer);
                             fsum += MainWindow.ls.Power;
                             this.Invoke((MethodInvoker)delegate
@@ -127,7 +127,7 @@ namespace ralletia
                                 // The current sample is already in fsum and timer is not yet
                                 // incremented, hence timer + 1. For example, readings 10, 20, 30
                                 // give 60 / 3 = 20.
-                                MainWindow.ls.fAverValueS = (fsum / ((float)(timer + 1))).ToString();
+                                MainWindow.ls.fAverValueS = (fsum / (timer + 1)).ToString();
                                 if (MainWindow.ls.Power > Convert.ToDouble(MainWindow.ls.fMaxValueS))
                                 {
                                     MainWindow.ls.fMaxValueS = MainWindow.ls.Power.ToString();
@@ -184,9 +184,9 @@ namespace ralletia
         }
 
         /// <summary>
-        /// Wired to btnStop. It only raises the flag, and the worker performs the stop.
+        /// It only raises the flag, and the worker performs the stop.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void btnStop_Click(object sender, EventArgs e)
         {
             if (this.bkgMonitor != null)
             {
@@ -212,7 +212,7 @@ namespace ralletia
             {
                 IWorkbook workbook = new XSSFWorkbook(stream);
                 ISheet sheet = workbook.GetSheet("功率记录");
-                for (int i = 0; i < 0xc350; i++)
+                for (int i = 0; i < 50000; i++)
                 {
                     sheet.CreateRow(i + 2).CreateCell(0).SetCellValue(0.0);
                 }
@@ -272,8 +272,8 @@ namespace ralletia
             // FormMonitor_Resize is also attached in InitializeComponent, so it runs twice per
             // resize. Both runs scale from the stored Tags, so the result is the same.
             this.Resize += new EventHandler(this.FormMonitor_Resize);
-            X = base.Width;
-            Y = base.Height;
+            X = this.Width;
+            Y = this.Height;
             // Original geometry must be stored before any resize, because setControls reads every
             // child's Tag.
             this.setTag(this);
@@ -281,8 +281,8 @@ namespace ralletia
             this.chart1.Titles.Add("功率监测");
             // The Y axis uses the 16th Range entry. CreateChart applies the same bounds to the
             // workbook chart.
-            this.chart1.ChartAreas[0].AxisY.Minimum = (double)ChartMin[15];
-            this.chart1.ChartAreas[0].AxisY.Maximum = (double)ChartMax[15];
+            this.chart1.ChartAreas[0].AxisY.Minimum = ChartMin[15];
+            this.chart1.ChartAreas[0].AxisY.Maximum = ChartMax[15];
             this.chart1.ChartAreas[0].AxisX.MajorGrid.LineColor = Color.LightGray;
             this.chart1.ChartAreas[0].AxisX.MajorGrid.LineDashStyle = ChartDashStyle.Dash;
             this.chart1.ChartAreas[0].AxisY.MajorGrid.LineDashStyle = ChartDashStyle.Dash;
@@ -297,21 +297,21 @@ namespace ralletia
         private void FormMonitor_Resize(object sender, EventArgs e)
         {
             // X and Y stay 0 until Load runs, so this skips resizes before the base size is known.
-            if ((X != 0) && (Y != 0))
+            if (X != 0 && Y != 0)
             {
                 // Ratios are relative to the size at Load. For example, 800 px wide at Load and
                 // 1200 now gives newx = 1.5.
-                float newx = ((float)base.Width) / ((float)X);
-                float newy = ((float)base.Height) / ((float)Y);
+                float newx = (float)this.Width / X;
+                float newy = (float)this.Height / Y;
                 this.setControls(newx, newy, this);
             }
         }
 
         private void InitializeComponent()
         {
-            ChartArea item = new ChartArea();
-            Legend legend = new Legend();
-            ComponentResourceManager manager = new ComponentResourceManager(typeof(FormMonitor));
+            ChartArea chartArea1 = new ChartArea();
+            Legend legend1 = new Legend();
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(FormMonitor));
             this.chart1 = new Chart();
             this.btnStop = new Button();
             this.btnStart = new Button();
@@ -324,101 +324,101 @@ namespace ralletia
             this.txtMin = new TextBox();
             this.label3 = new Label();
             this.chart1.BeginInit();
-            base.SuspendLayout();
-            item.Name = "ChartArea1";
-            this.chart1.ChartAreas.Add(item);
-            legend.Name = "Legend1";
-            this.chart1.Legends.Add(legend);
-            this.chart1.Location = new Point(40, 0x55);
+            this.SuspendLayout();
+            chartArea1.Name = "ChartArea1";
+            this.chart1.ChartAreas.Add(chartArea1);
+            legend1.Name = "Legend1";
+            this.chart1.Legends.Add(legend1);
+            this.chart1.Location = new Point(40, 85);
             this.chart1.Name = "chart1";
             this.chart1.Size = new Size(700, 350);
             this.chart1.TabIndex = 0;
             this.chart1.Text = "chart1";
             this.chart1.Click += new EventHandler(this.chart1_Click);
-            this.btnStop.Location = new Point(100, 0x1c7);
+            this.btnStop.Location = new Point(100, 455);
             this.btnStop.Name = "btnStop";
-            this.btnStop.Size = new Size(0x4b, 30);
+            this.btnStop.Size = new Size(75, 30);
             this.btnStop.TabIndex = 1;
             this.btnStop.Text = "停止";
             this.btnStop.UseVisualStyleBackColor = true;
-            this.btnStop.Click += new EventHandler(this.button1_Click);
-            this.btnStart.Location = new Point(250, 0x1c7);
+            this.btnStop.Click += new EventHandler(this.btnStop_Click);
+            this.btnStart.Location = new Point(250, 455);
             this.btnStart.Name = "btnStart";
-            this.btnStart.Size = new Size(0x4b, 30);
+            this.btnStart.Size = new Size(75, 30);
             this.btnStart.TabIndex = 2;
             this.btnStart.Text = "开始";
             this.btnStart.UseVisualStyleBackColor = true;
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
-            this.btnClear.Location = new Point(400, 0x1c7);
+            this.btnClear.Location = new Point(400, 455);
             this.btnClear.Name = "btnClear";
-            this.btnClear.Size = new Size(0x4b, 30);
+            this.btnClear.Size = new Size(75, 30);
             this.btnClear.TabIndex = 3;
             this.btnClear.Text = "清除";
             this.btnClear.UseVisualStyleBackColor = true;
             this.btnClear.Click += new EventHandler(this.btnClear_Click);
-            this.txtMonitorTime.Location = new Point(0x299, 0x1c9);
+            this.txtMonitorTime.Location = new Point(665, 457);
             this.txtMonitorTime.Name = "txtMonitorTime";
-            this.txtMonitorTime.Size = new Size(0x4b, 0x19);
+            this.txtMonitorTime.Size = new Size(75, 25);
             this.txtMonitorTime.TabIndex = 4;
             this.txtMonitorTime.Text = "1";
             this.txtMonitorTime.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.label1.AutoSize = true;
-            this.label1.Location = new Point(40, 0x23);
+            this.label1.Location = new Point(40, 35);
             this.label1.Name = "label1";
-            this.label1.Size = new Size(0x77, 15);
+            this.label1.Size = new Size(119, 15);
             this.label1.TabIndex = 5;
             this.label1.Text = "Average Value:";
-            this.txtAver.Location = new Point(0xa5, 0x1a);
+            this.txtAver.Location = new Point(165, 26);
             this.txtAver.Name = "txtAver";
             this.txtAver.ReadOnly = true;
-            this.txtAver.Size = new Size(100, 0x19);
+            this.txtAver.Size = new Size(100, 25);
             this.txtAver.TabIndex = 6;
-            this.txtMax.Location = new Point(0x18c, 0x1a);
+            this.txtMax.Location = new Point(396, 26);
             this.txtMax.Name = "txtMax";
             this.txtMax.ReadOnly = true;
-            this.txtMax.Size = new Size(100, 0x19);
+            this.txtMax.Size = new Size(100, 25);
             this.txtMax.TabIndex = 8;
             this.label2.AutoSize = true;
-            this.label2.Location = new Point(0x110, 0x23);
+            this.label2.Location = new Point(272, 35);
             this.label2.Name = "label2";
-            this.label2.Size = new Size(0x77, 15);
+            this.label2.Size = new Size(119, 15);
             this.label2.TabIndex = 7;
             this.label2.Text = "Maximum Value:";
-            this.txtMin.Location = new Point(0x273, 0x1a);
+            this.txtMin.Location = new Point(627, 26);
             this.txtMin.Name = "txtMin";
             this.txtMin.ReadOnly = true;
-            this.txtMin.Size = new Size(100, 0x19);
+            this.txtMin.Size = new Size(100, 25);
             this.txtMin.TabIndex = 10;
             this.label3.AutoSize = true;
-            this.label3.Location = new Point(0x1f6, 0x23);
+            this.label3.Location = new Point(502, 35);
             this.label3.Name = "label3";
-            this.label3.Size = new Size(0x77, 15);
+            this.label3.Size = new Size(119, 15);
             this.label3.TabIndex = 9;
             this.label3.Text = "Minimum Value:";
-            base.AutoScaleDimensions = new SizeF(8f, 15f);
-            base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x30e, 0x1f7);
-            base.Controls.Add(this.txtMin);
-            base.Controls.Add(this.label3);
-            base.Controls.Add(this.txtMax);
-            base.Controls.Add(this.label2);
-            base.Controls.Add(this.txtAver);
-            base.Controls.Add(this.label1);
-            base.Controls.Add(this.txtMonitorTime);
-            base.Controls.Add(this.btnClear);
-            base.Controls.Add(this.btnStart);
-            base.Controls.Add(this.btnStop);
-            base.Controls.Add(this.chart1);
-            base.Icon = (Icon)manager.GetObject("$this.Icon");
-            base.Name = "FormMonitor";
-            base.StartPosition = FormStartPosition.CenterScreen;
+            this.AutoScaleDimensions = new SizeF(8f, 15f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(782, 503);
+            this.Controls.Add(this.txtMin);
+            this.Controls.Add(this.label3);
+            this.Controls.Add(this.txtMax);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.txtAver);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.txtMonitorTime);
+            this.Controls.Add(this.btnClear);
+            this.Controls.Add(this.btnStart);
+            this.Controls.Add(this.btnStop);
+            this.Controls.Add(this.chart1);
+            this.Icon = (Icon)resources.GetObject("$this.Icon");
+            this.Name = "FormMonitor";
+            this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "拷机监测";
-            base.FormClosing += new FormClosingEventHandler(this.FormMonitor_FormClosing);
-            base.Load += new EventHandler(this.FormMonitor_Load);
-            base.Resize += new EventHandler(this.FormMonitor_Resize);
+            this.FormClosing += new FormClosingEventHandler(this.FormMonitor_FormClosing);
+            this.Load += new EventHandler(this.FormMonitor_Load);
+            this.Resize += new EventHandler(this.FormMonitor_Resize);
             this.chart1.EndInit();
-            base.ResumeLayout(false);
-            base.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
         private void setControls(float newx, float newy, Control cons)
@@ -427,7 +427,7 @@ namespace ralletia
             {
                 // The Tag holds "Width:Height:Left:Top:FontSize" as written by setTag. A child
                 // added after Load has no Tag, and this line throws.
-                string[] strArray = control.Tag.ToString().Split(new char[] { ':' });
+                string[] strArray = control.Tag.ToString().Split(':');
                 float num = Convert.ToSingle(strArray[0]) * newx;
                 control.Width = (int)num;
                 num = Convert.ToSingle(strArray[1]) * newy;
@@ -452,7 +452,7 @@ namespace ralletia
             {
                 // Numbers are written and read back with the current culture, so the round trip is
                 // consistent and ':' never occurs inside a value.
-                control.Tag = ((((control.Width.ToString() + ":" + control.Height) + ":" + control.Left) + ":" + control.Top) + ":" + control.Font.Size);
+                control.Tag = control.Width.ToString() + ":" + control.Height + ":" + control.Left + ":" + control.Top + ":" + control.Font.Size;
                 if (control.Controls.Count > 0)
                 {
                     this.setTag(control);
@@ -491,19 +491,16 @@ namespace ralletia
             str.ApplyFont(0, MainWindow.ls.SerialNum.Length, font2);
             serialCell.SetCellValue(str);
             ICell averCell = sheet.GetRow(1).CreateCell(5);
-            XSSFRichTextString str2 = new XSSFRichTextString("平均值：");
-            averCell.SetCellValue(str2);
+            averCell.SetCellValue(new XSSFRichTextString("平均值："));
             ICell maxCell = sheet.GetRow(1).CreateCell(7);
-            XSSFRichTextString str3 = new XSSFRichTextString("最大值：");
-            maxCell.SetCellValue(str3);
+            maxCell.SetCellValue(new XSSFRichTextString("最大值："));
             ICell minCell = sheet.GetRow(1).CreateCell(9);
-            XSSFRichTextString str4 = new XSSFRichTextString("最小值：");
-            minCell.SetCellValue(str4);
-            for (int i = 0; i < 0xc350; i++)
+            minCell.SetCellValue(new XSSFRichTextString("最小值："));
+            for (int i = 0; i < 50000; i++)
             {
                 sheet.CreateRow(i + 2).CreateCell(0).SetCellValue(0.0);
             }
-            for (int j = 0; j < 0xc350; j++)
+            for (int j = 0; j < 50000; j++)
             {
                 sheet.GetRow(j + 2).CreateCell(1).SetCellValue(0.0);
             }
@@ -515,7 +512,7 @@ namespace ralletia
             // The file is the current directory, then a yyyy-MM-dd folder, then the trimmed serial
             // plus ".xlsx". FileMode.Create overwrites an earlier file for the same serial on the
             // same day.
-            path = (path + "//" + MainWindow.ls.SerialNum.Trim()) + ".xlsx";
+            path = path + "//" + MainWindow.ls.SerialNum.Trim() + ".xlsx";
             FileStream stream = new FileStream(path, FileMode.Create);
             workbook.Write(stream);
             stream.Close();
@@ -531,8 +528,8 @@ namespace ralletia
             {
                 IWorkbook workbook = new XSSFWorkbook(stream);
                 ISheet sheet = workbook.GetSheet("功率记录");
-                sheet.GetRow(count + 2).CreateCell(0).SetCellValue((double)(count + 1));
-                sheet.GetRow(count + 2).CreateCell(1).SetCellValue((double)MainWindow.ls.Power);
+                sheet.GetRow(count + 2).CreateCell(0).SetCellValue(count + 1);
+                sheet.GetRow(count + 2).CreateCell(1).SetCellValue(MainWindow.ls.Power);
                 FileStream stream2 = new FileStream(path, FileMode.Create);
                 workbook.Write(stream2);
                 stream2.Close();
@@ -548,33 +545,30 @@ namespace ralletia
                 IWorkbook workbook = new XSSFWorkbook(stream);
                 ISheet sheet = workbook.GetSheet("功率记录");
                 // The summary values are stored as text, not numbers.
-                XSSFRichTextString str = new XSSFRichTextString(MainWindow.ls.fAverValueS);
-                sheet.GetRow(1).CreateCell(6).SetCellValue(str);
-                XSSFRichTextString str2 = new XSSFRichTextString(MainWindow.ls.fMaxValueS);
-                sheet.GetRow(1).CreateCell(8).SetCellValue(str2);
-                XSSFRichTextString str3 = new XSSFRichTextString(MainWindow.ls.fMinValueS);
-                sheet.GetRow(1).CreateCell(10).SetCellValue(str3);
+                sheet.GetRow(1).CreateCell(6).SetCellValue(new XSSFRichTextString(MainWindow.ls.fAverValueS));
+                sheet.GetRow(1).CreateCell(8).SetCellValue(new XSSFRichTextString(MainWindow.ls.fMaxValueS));
+                sheet.GetRow(1).CreateCell(10).SetCellValue(new XSSFRichTextString(MainWindow.ls.fMinValueS));
                 IDrawing drawing = sheet.CreateDrawingPatriarch();
                 // The chart spans columns 3 to 50 and rows 3 to 30.
                 IClientAnchor anchor = drawing.CreateAnchor(0, 0, 0, 0, 3, 3, 50, 30);
                 XSSFChart chart = drawing.CreateChart(anchor) as XSSFChart;
-                IChartLegend orCreateLegend = chart.GetOrCreateLegend();
-                orCreateLegend.Position = LegendPosition.Top;
+                IChartLegend legend = chart.GetOrCreateLegend();
+                legend.Position = LegendPosition.Top;
                 ILineChartData<double, double> data = chart.ChartDataFactory.CreateLineChartData<double, double>();
-                IChartAxis axis = chart.ChartAxisFactory.CreateCategoryAxis(AxisPosition.Bottom);
-                axis.IsVisible = true;
-                IValueAxis axis2 = chart.ChartAxisFactory.CreateValueAxis(AxisPosition.Left);
-                axis2.Crosses = AxisCrosses.AutoZero;
-                axis2.IsVisible = true;
-                axis2.Minimum = (double)ChartMin[15];
-                axis2.Maximum = (double)ChartMax[15];
+                IChartAxis bottomAxis = chart.ChartAxisFactory.CreateCategoryAxis(AxisPosition.Bottom);
+                bottomAxis.IsVisible = true;
+                IValueAxis leftAxis = chart.ChartAxisFactory.CreateValueAxis(AxisPosition.Left);
+                leftAxis.Crosses = AxisCrosses.AutoZero;
+                leftAxis.IsVisible = true;
+                leftAxis.Minimum = ChartMin[15];
+                leftAxis.Maximum = ChartMax[15];
                 // The range is inclusive. For example, timer = 10 gives rows 2 to 11, the ten
                 // readings; with no reading it is row 2 alone.
                 IChartDataSource<double> xs = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(2, 1 + Math.Max(timer, 1), 0, 0));
                 IChartDataSource<double> ys = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(2, 1 + Math.Max(timer, 1), 1, 1));
                 ILineChartSeries<double, double> series1 = data.AddSeries(xs, ys);
                 series1.SetTitle("功率");
-                chart.Plot(data, axis, axis2);
+                chart.Plot(data, bottomAxis, leftAxis);
                 FileStream stream2 = new FileStream(path, FileMode.Create);
                 workbook.Write(stream2);
                 stream2.Close();
