@@ -61,15 +61,14 @@ namespace ralletia
             plsCT2.LineStyle.Color = Colors.Green;
             chartView.PointLineSeries.Add(plsCT2);
 
-            // Despite its name, this handler runs once per tick and appends one point to each
-            // series.
-            readDataTimer.Tick += InitializeChart;
+            // Each tick appends one point to each series.
+            readDataTimer.Tick += ReadDataTimer_Tick;
             readDataTimer.Interval = new TimeSpan(0, 0, 0, 1);
             readDataTimer.Start();
-            Closed += delegate { readDataTimer.Tick -= InitializeChart; };
+            Closed += delegate { readDataTimer.Tick -= ReadDataTimer_Tick; };
         }
 
-        private void InitializeChart(object sender, EventArgs e)
+        private void ReadDataTimer_Tick(object sender, EventArgs e)
         {
             // Both series are added inside one BeginUpdate/EndUpdate pair, so the chart redraws
             // once per tick.
