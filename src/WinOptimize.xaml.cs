@@ -5,18 +5,16 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
-using ralletia;
 
 namespace ralletia
 {
     /// <summary>
     /// WinOptimize.xaml 的交互逻辑
     /// </summary>
-    public partial class WinOptimize : Window, IComponentConnector
+    public partial class WinOptimize : Window
     {
        
         #region 私有类字段
@@ -65,7 +63,7 @@ namespace ralletia
                 MainWindow.ls.StrOptiPause = "停止";
                 // All four direction flags must be true before the worker reaches Tk2UpOpti, or
                 // that direction's sweep is skipped.
-                MainWindow.ls.SetTk1UpOptimize = true; ;
+                MainWindow.ls.SetTk1UpOptimize = true;
                 MainWindow.ls.SetTk1DownOptimize = true;
                 MainWindow.ls.SetTk2UpOptimize = true;
                 MainWindow.ls.SetTk2DownOptimize = true;
@@ -220,10 +218,6 @@ namespace ralletia
             PowerTk2DownValue = new double[30];
             PowerTk1Initial = new double[10];
             PowerTk2Initial = new double[10];
-
-            // This local hides the uaVal field; the reads in the other methods use the field.
-            ushort[] uaVal = new ushort[2];
-            float OptimizeTemp = MainWindow.ls.Tk1Set;//记录当前设定值
 
             ushort[] val4 = new ushort[4];
             ushort[] val5 = new ushort[1];
@@ -1004,7 +998,7 @@ namespace ralletia
             if (!Directory.Exists(dirPath))
             {
                 Directory.CreateDirectory(dirPath);
-            };
+            }
 
             // FileMode.Create overwrites the file, so a second run for the same serial number on
             // the same day replaces the first report.
@@ -1022,19 +1016,19 @@ namespace ralletia
             legend.Position = NPOI.SS.UserModel.Charts.LegendPosition.Top;
             var lineChartData = chart.ChartDataFactory.CreateLineChartData<double, double>();
 
-            var leftAxis = chart.ChartAxisFactory.CreateCategoryAxis(NPOI.SS.UserModel.Charts.AxisPosition.Bottom);
-            var bottomAxis = chart.ChartAxisFactory.CreateValueAxis(NPOI.SS.UserModel.Charts.AxisPosition.Left);
-            bottomAxis.Crosses = NPOI.SS.UserModel.Charts.AxisCrosses.AutoZero;
-            (bottomAxis as NPOI.SS.UserModel.Charts.IChartAxis).IsVisible = false;
+            var bottomAxis = chart.ChartAxisFactory.CreateCategoryAxis(NPOI.SS.UserModel.Charts.AxisPosition.Bottom);
+            var leftAxis = chart.ChartAxisFactory.CreateValueAxis(NPOI.SS.UserModel.Charts.AxisPosition.Left);
+            leftAxis.Crosses = NPOI.SS.UserModel.Charts.AxisCrosses.AutoZero;
+            leftAxis.IsVisible = false;
 
             // Series data: rows 4..6 of column 1 (the up-step setpoints) and column 2 (the first
             // sample of each up step). Those cells are written as numbers.
-            var leftData = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(4, 6, 1, 1));
-            var bottomData = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(4, 6, 2, 2));
+            var xs = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(4, 6, 1, 1));
+            var ys = NPOI.SS.UserModel.Charts.DataSources.FromNumericCellRange(sheet, new CellRangeAddress(4, 6, 2, 2));
 
-            var serieData = lineChartData.AddSeries(leftData, bottomData);
+            var serieData = lineChartData.AddSeries(xs, ys);
             serieData.SetTitle(serie1);
-            chart.Plot(lineChartData, leftAxis, bottomAxis);
+            chart.Plot(lineChartData, bottomAxis, leftAxis);
 
         }
         #endregion
@@ -1070,7 +1064,7 @@ namespace ralletia
                 MainWindow.manualReset.Reset();
                 MainWindow.ls.SetOptimize = true;
                 MainWindow.ls.StrOptiPause = "停止";
-                MainWindow.ls.SetTk1UpOptimize = true; ;
+                MainWindow.ls.SetTk1UpOptimize = true;
                 MainWindow.ls.SetTk1DownOptimize = true;
                 MainWindow.ls.SetTk2UpOptimize = true;
                 MainWindow.ls.SetTk2DownOptimize = true;
