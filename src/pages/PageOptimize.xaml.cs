@@ -173,7 +173,6 @@ namespace ralletia.pages
             PostTotalPower = new double[6];
 
             ushort[] val2 = new ushort[2];
-            var setVal = MainWindow.ls.Tk1Set;
 
             ushort[] data = new ushort[4];
             ushort[] tdval = new ushort[1];       //数据寄存器
@@ -430,12 +429,12 @@ namespace ralletia.pages
         {
             if (MainWindow.ls.StrOptiPause == "START")
                 return;
-            int max_index = GetMaxAndIndex(OptimizeTk2UpValue);    //返回大的值以及索引
-            int min_index = GetMaxAndIndex(OptimizeTk2DownValue);
+            int upIndex = GetMaxAndIndex(OptimizeTk2UpValue);    //返回大的值以及索引
+            int downIndex = GetMaxAndIndex(OptimizeTk2DownValue);
 
             // The starting temperature is kept when neither direction beats the starting average.
             // On a tie the baseline wins, so a step is never taken without a strict gain.
-            if ((PowerTk2InitialAvg >= OptimizeTk2UpValue[max_index]) && (PowerTk2InitialAvg >= OptimizeTk2DownValue[min_index]))
+            if ((PowerTk2InitialAvg >= OptimizeTk2UpValue[upIndex]) && (PowerTk2InitialAvg >= OptimizeTk2DownValue[downIndex]))
             {
                 // Adding 0.5 before the ushort cast rounds to the nearest tenth instead of cutting
                 // it off. For example, 40.0 becomes 400.5 and then 400.
@@ -452,21 +451,21 @@ namespace ralletia.pages
             else
             {
                 // On a tie between the two directions, the up direction wins.
-                if (OptimizeTk2UpValue[max_index] >= OptimizeTk2DownValue[min_index])
+                if (OptimizeTk2UpValue[upIndex] >= OptimizeTk2DownValue[downIndex])
                 {
-                    SetVal[0] = (ushort)(OptimizeTk2UpSet[max_index] * 10f + 0.5f);
+                    SetVal[0] = (ushort)(OptimizeTk2UpSet[upIndex] * 10f + 0.5f);
                     MainWindow.WriteRegs(18, ref SetVal);
                     // If the best point is the furthest step (index 2), the peak may lie further
                     // out, so that direction's flag is raised again and the search continues
                     // below.
-                    if (max_index == 2)
+                    if (upIndex == 2)
                         MainWindow.ls.SetTk2UpOptimize = true;
                 }
                 else
                 {
-                    SetVal[0] = (ushort)(OptimizeTk2DownSet[min_index] * 10f + 0.5f);
+                    SetVal[0] = (ushort)(OptimizeTk2DownSet[downIndex] * 10f + 0.5f);
                     MainWindow.WriteRegs(18, ref SetVal);
-                    if (min_index == 2)
+                    if (downIndex == 2)
                         MainWindow.ls.SetTk2DownOptimize = true;
                 }
                 Thread.Sleep(500);
@@ -475,8 +474,8 @@ namespace ralletia.pages
                 // degree.
                 if (MainWindow.ReadInputRegs(17, ref uaVal))
                 {
-                    MainWindow.ls.Tk1Set = uaVal[0] / (float)10;
-                    MainWindow.ls.Tk2Set = uaVal[1] / (float)10;
+                    MainWindow.ls.Tk1Set = uaVal[0] / 10f;
+                    MainWindow.ls.Tk2Set = uaVal[1] / 10f;
                 }
                 MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "Tk2 set to " + MainWindow.ls.Tk2Set.ToString() + "℃", Appeared = DateTime.Now });
             }
@@ -665,7 +664,7 @@ namespace ralletia.pages
                         if (MainWindow.ReadInputRegs(17, ref uaVal))
                         {
                             OptimizeTk1DownSet[i] = MainWindow.ls.Tk1Set = uaVal[0] / 10f;
-                            MainWindow.ls.Tk2Set = uaVal[1] / (float)10;
+                            MainWindow.ls.Tk2Set = uaVal[1] / 10f;
                         }
                         //读功率
                         Thread.Sleep(10000);
@@ -674,7 +673,7 @@ namespace ralletia.pages
                             Thread.Sleep(1000);
                             if (MainWindow.ReadInputRegs(64, ref uaVal))
                             {
-                                PowerTk1DownValue[i * 6 + j] = MainWindow.ls.Power = uaVal[0] / (float)100;
+                                PowerTk1DownValue[i * 6 + j] = MainWindow.ls.Power = uaVal[0] / 100f;
                                 MainWindow.ls.OptimizeMsg.Add(new AlarmMessage() { Message = "Power is " + MainWindow.ls.Power.ToString(), Appeared = DateTime.Now });
                             }
                         }
@@ -699,9 +698,9 @@ namespace ralletia.pages
         {
             if (MainWindow.ls.StrOptiPause == "START")
                 return;
-            int max_index = GetMaxAndIndex(OptimizeTk1UpValue);    //返回大的值以及索引
-            int min_index = GetMaxAndIndex(OptimizeTk1DownValue);
-            if ((PowerTk1InitialAvg >= OptimizeTk1UpValue[max_index]) && (PowerTk1InitialAvg >= OptimizeTk1DownValue[min_index]))
+            int upIndex = GetMaxAndIndex(OptimizeTk1UpValue);    //返回大的值以及索引
+            int downIndex = GetMaxAndIndex(OptimizeTk1DownValue);
+            if ((PowerTk1InitialAvg >= OptimizeTk1UpValue[upIndex]) && (PowerTk1InitialAvg >= OptimizeTk1DownValue[downIndex]))
             {
                 SetVal[0] = (ushort)(Tk1InitialTemp * 10f + 0.5f);
                 MainWindow.WriteRegs(17, ref SetVal);
@@ -715,18 +714,18 @@ namespace ralletia.pages
             }
             else
             {
-                if (OptimizeTk1UpValue[max_index] >= OptimizeTk1DownValue[min_index])
+                if (OptimizeTk1UpValue[upIndex] >= OptimizeTk1DownValue[downIndex])
                 {
-                    SetVal[0] = (ushort)(OptimizeTk1UpSet[max_index] * 10f + 0.5f);
+                    SetVal[0] = (ushort)(OptimizeTk1UpSet[upIndex] * 10f + 0.5f);
                     MainWindow.WriteRegs(17, ref SetVal);
-                    if (max_index == 2)
+                    if (upIndex == 2)
                         MainWindow.ls.SetTk1UpOptimize = true;
                 }
                 else
                 {
-                    SetVal[0] = (ushort)(OptimizeTk1DownSet[min_index] * 10f + 0.5f);
+                    SetVal[0] = (ushort)(OptimizeTk1DownSet[downIndex] * 10f + 0.5f);
                     MainWindow.WriteRegs(17, ref SetVal);
-                    if (min_index == 2)
+                    if (downIndex == 2)
                         MainWindow.ls.SetTk1DownOptimize = true;
                 }
                 Thread.Sleep(500);
@@ -1052,8 +1051,8 @@ namespace ralletia.pages
             }
 
             //箂1初始值
-            ICell eT1T = sheet.CreateRow(7).CreateCell(1);
-            eT1T.SetCellValue(Convert.ToDouble(Tk1InitialTemp.ToString("0.0")));
+            ICell cellT1Temp = sheet.CreateRow(7).CreateCell(1);
+            cellT1Temp.SetCellValue(Convert.ToDouble(Tk1InitialTemp.ToString("0.0")));
             i1 = 0;
             for (int i = 2; i < (2 + count); i++)
             {
