@@ -34,7 +34,7 @@ namespace ralletia.pages
             // The file is read from the working directory. A missing file, or a Range node without
             // a min or max attribute, throws here and the page is never built.
             XmlDoc.Load("LimitRange.xml");
-            string strXpath = string.Format("/Limit/LimitRange/Range");
+            string strXpath = "/Limit/LimitRange/Range";
             XmlNodeList nodeList = XmlDoc.SelectNodes(strXpath);
 
             List<float> ListMin = new List<float>();
@@ -63,14 +63,14 @@ namespace ralletia.pages
             this.txtPrfW.SetBinding(TextBox.TextProperty, bindingPrf);
 
             //Pwm
-            Binding bindingPwer = new Binding("PwmW")
+            Binding bindingPwm = new Binding("PwmW")
             {
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
-            InputRangeRuleF Pwer = new InputRangeRuleF { Min = ListMin[1], Max = ListMax[1] };
-            bindingPwer.ValidationRules.Add(Pwer);
-            this.txtPwmW.SetBinding(TextBox.TextProperty, bindingPwer);
+            InputRangeRuleF pwm = new InputRangeRuleF { Min = ListMin[1], Max = ListMax[1] };
+            bindingPwm.ValidationRules.Add(pwm);
+            this.txtPwmW.SetBinding(TextBox.TextProperty, bindingPwm);
 
             //Lum
             Binding bindingLUM = new Binding("LumRW")
@@ -78,28 +78,28 @@ namespace ralletia.pages
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
-            InputRangeRuleF wellled = new InputRangeRuleF { Min = ListMin[10], Max = ListMax[10] };
-            bindingLUM.ValidationRules.Add(wellled);
+            InputRangeRuleF lum = new InputRangeRuleF { Min = ListMin[10], Max = ListMax[10] };
+            bindingLUM.ValidationRules.Add(lum);
             this.txtLumRW.SetBinding(TextBox.TextProperty, bindingLUM);
 
             //idi
-            InputRangeRuleF flow = new InputRangeRuleF { Min = ListMin[2], Max = ListMax[2] };
+            InputRangeRuleF idi = new InputRangeRuleF { Min = ListMin[2], Max = ListMax[2] };
             Binding bindingIdiW = new Binding("IdiW")
             {
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
             };
-            bindingIdiW.ValidationRules.Add(flow);
+            bindingIdiW.ValidationRules.Add(idi);
             this.txtIdiW.SetBinding(TextBox.TextProperty, bindingIdiW);
 
             // ID2 takes its limit from entry 12, not from the IDI entry 2.
-            InputRangeRuleF flow2 = new InputRangeRuleF { Min = ListMin[12], Max = ListMax[12] };
+            InputRangeRuleF id2 = new InputRangeRuleF { Min = ListMin[12], Max = ListMax[12] };
             Binding bindingId2W = new Binding("Id2W")
             {
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
             };
-            bindingId2W.ValidationRules.Add(flow2);
+            bindingId2W.ValidationRules.Add(id2);
             this.txtId2W.SetBinding(TextBox.TextProperty, bindingId2W);
 
             //TempMin
@@ -322,8 +322,8 @@ namespace ralletia.pages
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
             };
             // The FPL range of 0 to 100 is fixed in code.
-            InputRangeRuleU FpsLimit = new InputRangeRuleU { Min = 0, Max = 100 };
-            bindingFplW.ValidationRules.Add(FpsLimit);
+            InputRangeRuleU fplLimit = new InputRangeRuleU { Min = 0, Max = 100 };
+            bindingFplW.ValidationRules.Add(fplLimit);
             this.txtFplW.SetBinding(TextBox.TextProperty, bindingFplW);
 
             // The row pulse and column pulse share entry 9 but use separate rule instances.
@@ -358,7 +358,7 @@ namespace ralletia.pages
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
             // The FPS width and LFREQ both use entry 11.
-            InputRangeRuleF fpsMode = new InputRangeRuleF { Min = (float)ListMin[11], Max = (float)ListMax[11] };
+            InputRangeRuleF fpsMode = new InputRangeRuleF { Min = ListMin[11], Max = ListMax[11] };
             bindingFPSWidth.ValidationRules.Add(fpsMode);
             this.txtFPSWidth.SetBinding(TextBox.TextProperty, bindingFPSWidth);
 
@@ -367,7 +367,7 @@ namespace ralletia.pages
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
-            InputRangeRuleF lfreq = new InputRangeRuleF { Min = (float)ListMin[11], Max = (float)ListMax[11] };
+            InputRangeRuleF lfreq = new InputRangeRuleF { Min = ListMin[11], Max = ListMax[11] };
             bindingLFREQ.ValidationRules.Add(lfreq);
             this.txtLFREQ.SetBinding(TextBox.TextProperty, bindingLFREQ);
 
@@ -377,8 +377,8 @@ namespace ralletia.pages
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
             // Motor time and the maximum column count both use entry 14.
-            InputRangeRuleF microStep0 = new InputRangeRuleF { Min = ListMin[14], Max = ListMax[14] };
-            bindingTPointW.ValidationRules.Add(microStep0);
+            InputRangeRuleF motorTime = new InputRangeRuleF { Min = ListMin[14], Max = ListMax[14] };
+            bindingTPointW.ValidationRules.Add(motorTime);
             this.txtTransPointW.SetBinding(TextBox.TextProperty, bindingTPointW);
 
             Binding bindingTransColW = new Binding("ColumnsMaxW")
@@ -386,8 +386,8 @@ namespace ralletia.pages
                 Source = MainWindow.ls,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
-            InputRangeRuleF microStep1 = new InputRangeRuleF { Min = ListMin[14], Max = ListMax[14] };
-            bindingTransColW.ValidationRules.Add(microStep1);
+            InputRangeRuleF columnsMax = new InputRangeRuleF { Min = ListMin[14], Max = ListMax[14] };
+            bindingTransColW.ValidationRules.Add(columnsMax);
             this.txtTransColumnsMax.SetBinding(TextBox.TextProperty, bindingTransColW);
 
 
@@ -421,7 +421,7 @@ namespace ralletia.pages
             MainWindow.ls.SetPwmW = true;
         }
 
-        // flow
+        // idi
         private void BtnIdiW_Click(object sender, RoutedEventArgs e)
         {
             MainWindow.ls.SetIdiW = true;
@@ -460,7 +460,7 @@ namespace ralletia.pages
                     MainWindow.ls.SetVerifyCode = true;
                 }
             }
-            MainWindow.ls.SetTk2SetW = true; ;
+            MainWindow.ls.SetTk2SetW = true;
         }
 
         private void BtnIdiMaxW_Click(object sender, RoutedEventArgs e)

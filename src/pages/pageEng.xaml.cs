@@ -25,7 +25,7 @@ namespace ralletia.pages
             // min and max attributes, because indices 0, 1, 10 and 16 are read below. Fewer nodes or
             // a missing attribute throws here and the page is not built.
             xmlDoc.Load("LimitRange.xml");
-            string xPath = string.Format("/Limit/LimitRange/Range");
+            string xPath = "/Limit/LimitRange/Range";
             XmlNodeList xml = xmlDoc.SelectNodes(xPath);
 
 
