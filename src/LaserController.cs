@@ -3300,7 +3300,7 @@ namespace ralletia
                 PwdMove = (string)found.Element("move");
                 PwdZero = (string)found.Element("zero");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // The catch block overwrites all six passwords together, so no mix of loaded and
                 // fallback values can remain after a failure.

@@ -23,7 +23,7 @@ namespace ralletia
             int count = VisualTreeHelper.GetChildrenCount(node);
             for (int i = 0; i < count; i++)
             {
-                DependencyObject child = (DependencyObject)VisualTreeHelper.GetChild(node, i);
+                DependencyObject child = VisualTreeHelper.GetChild(node, i);
                 if (child is T)
                 {
                     result = (T)child;
